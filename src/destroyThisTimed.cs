@@ -1,0 +1,15 @@
+/*
+ * Destroys its GameObject destroyTime seconds after Start runs.
+ */
+using System;
+using UnityEngine;
+
+public class destroyThisTimed : MonoBehaviour
+{
+	public float destroyTime;
+
+	private void Start()
+	{
+		UnityEngine.Object.Destroy(base.gameObject, this.destroyTime);
+	}
+}
