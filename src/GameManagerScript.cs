@@ -142,6 +142,7 @@ public class GameManagerScript : SingletonMonoBehaviour <GameManagerScript>
 	//ランキングに送るかのチェック
 	public void CheckRankingSignIn()
 	{
+		Social.localUser.Authenticate(AuthCallBack);
 	}
 
 	//GameCheckon
@@ -171,6 +172,7 @@ public class GameManagerScript : SingletonMonoBehaviour <GameManagerScript>
 	//GameCenter系列
 	public void ViewRank()
 	{
+		Social.ShowLeaderboardUI();
 	}
 
 	//=================================================================ランキング送信

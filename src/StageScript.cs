@@ -217,7 +217,7 @@ public class StageScript : MonoBehaviour {
 	public void StartTeki () {
 		for (int i = 0; i < TekiCount; i++) {
 			if (StageTekiSc[i].TekiSt == EN_TEKI_STATUS.IDLE) {
-				StageTekiSc[i].StartTeki(false);
+				StageTekiSc[i].StartTeki(false, Vector3.zero);
 			}
 		}
 	}
@@ -423,6 +423,6 @@ public class StageScript : MonoBehaviour {
 
 	public void SetBossHp () {
 		StageTekiSc[BossNo].SetMaxHp(BossHp[WaveNo]);
-		BManagerSc.SetBossHpView();
+		BManagerSc.SetBossHpView(1f);
 	}
 }

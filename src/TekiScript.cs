@@ -257,7 +257,7 @@ public class TekiScript : MonoBehaviour
                                                 0,
                                                 0.5f,
                                                 true,
-                                                0
+                                                0, 0, 0, 0, 0, null
                                 ) };
         }
     }
