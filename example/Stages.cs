@@ -1,5 +1,4 @@
 // Resources prefabs of the battle: the 32 stages with their enemies and attacks, and the tutorial pieces.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
@@ -25,7 +24,7 @@ public static class Stages
 		(M.TUIJYUU_NORMAL, new double[0], new[] { K.MY_POSITION_HANI_ATK, K.MY_ATKPOS_HANI_ATK }),
 		(M.TUIJYUU_SPEEDHENKA, new double[] { 2, 4, 2, 1 }, new[] { K.HANINAI_ATK, K.FIREBALL_5WAY_ATK, K.RANDOM3_HANI_ATK }),
 	};
-	const int Pool = 0;	// pooled enemies made per pattern
+	const int Pool = 4;	// pooled enemies made per pattern (hidden until StageScript spawns them)
 
 	static GameObject shot, area, marker, dash, tamasii, drop;
 
@@ -85,7 +84,7 @@ public static class Stages
 		}
 		if (tuto) {
 			var tag = Make.Obj("TutorialPos", go); tag.tag = "TutorialTag";
-			var marks = Points(tag, "Mark", new Vector3(3, 0, 3), new Vector3(-3, 0, 5), new Vector3(0, 0, -3));
+			var marks = Points(tag, "Mark", new Vector3(3, 0, 0), new Vector3(3, 0, 4), new Vector3(-3, 0, 4));
 			var chk = Make.Add<TutorialPosCheckScript>(tag);
 			chk.TutoPosCheck = new TekiAtkScript[3];
 			for (int m = 0; m < 3; m++) {
@@ -138,7 +137,7 @@ public static class Stages
 		var (move, num, atk) = Types[t];
 		var go = Make.Prefab(t == 12 ? "Boss" : "Teki" + t, typeof(Animator), typeof(CapsuleCollider), typeof(NavMeshAgent), typeof(Rigidbody));
 		go.tag = "TekiTag";
-		go.GetComponent<Animator>().AddState("Attack", "animation", (int)EN_TEKI_ANIME.ATK, 0.3f);
+		go.GetComponent<Animator>().AddState("Attack", "animation", (int)EN_TEKI_ANIME.ATK, 0.1f);	// short: a hit before it ends leaves a still enemy in DAMAGE
 		go.GetComponent<CapsuleCollider>().radius = 0.5f;
 		go.GetComponent<NavMeshAgent>().speed = 2.5f;
 		go.GetComponent<Rigidbody>().drag = 3f;
@@ -186,7 +185,7 @@ public static class Stages
 	static GameObject Area()
 	{
 		var go = Make.Prefab("TekiYokoku");
-		var c = Trigger<SphereCollider>(go); c.radius = 1.5f; c.enabled = false;
+		var c = Trigger<SphereCollider>(go); c.radius = 2f; c.enabled = false;
 		var sc = Make.Add<TekiYokokuAtkScript>(go);
 		sc.YokokuObj = Make.Obj("Yokoku", go); sc.ParticleObj = Make.Obj("Particle", go, typeof(ParticleSystem));
 		sc.ParticleObj.SetActive(false);
@@ -225,7 +224,7 @@ public static class Stages
 		var go = Make.Prefab(name, typeof(Rigidbody), typeof(SphereCollider), typeof(NavMeshObstacle), typeof(MeshRenderer));
 		go.tag = "TamaTag";
 		var rb = go.GetComponent<Rigidbody>();
-		rb.drag = 1f;
+		rb.drag = 0.8f;
 		go.GetComponent<SphereCollider>().radius = 0.5f;
 		var sc = Make.Add<TamaScript>(go);
 		sc.BreakCt = breakCt; sc.PositionY = 0f;	// on the player's plane: a shot aimed at it pushes it flat
@@ -244,7 +243,7 @@ public static class Stages
 		sc.VPlayer = Make.Obj("VideoPlayer", canvas, typeof(UnityEngine.Video.VideoPlayer)).GetComponent<UnityEngine.Video.VideoPlayer>();
 		sc.TutorialVideo = new UnityEngine.Video.VideoClip[3];
 		for (int i = 0; i < 3; i++) sc.TutorialVideo[i] = new UnityEngine.Video.VideoClip("tutorial" + (i + 1), 3, 90);
-		sc.DialogParentObj = Make.Obj("DialogParent", canvas, typeof(RectTransform));
+		sc.DialogParentObj = Make.Obj("DialogParent", canvas, typeof(RectTransform), typeof(Canvas));
 		var dlg = Make.Prefab("TutoVideoDialog");
 		var pop = Make.Add<TutoVideoPopScript>(dlg);
 		pop.TitleLabel = Make.Text(dlg, "Title");

@@ -141,10 +141,10 @@ public class StageScript : MonoBehaviour {
 		if (!StageOKFlg) {
 			//敵の初期データyが終わってたら
 			bool DataOKFlg = true;
-			// Setup waits until every enemy is either ready or still idle; balls are only placed
-			// once that holds.
+			// Setup waits until every enemy is either ready or still hidden in the pool; balls are
+			// only placed once that holds.
 			for (int i = 0; i < TekiCount; i++) {
-				if (!StageTekiSc[i].TekiOKFlg && StageTekiSc[i].TekiSt != EN_TEKI_STATUS.IDLE) {
+				if (!StageTekiSc[i].TekiOKFlg && StageTekiSc[i].TekiSt != EN_TEKI_STATUS.INIT) {
 					DataOKFlg = false;
 					break;
 				}
@@ -283,7 +283,7 @@ public class StageScript : MonoBehaviour {
 						}
 					}
 				}
-				// Reports success even if no idle enemy of the rolled kind was found, so the timer
+				// Reports success even if no pooled enemy of the rolled kind was found, so the timer
 				// resets anyway.
 				result = true;
 			} else {
@@ -305,7 +305,7 @@ public class StageScript : MonoBehaviour {
 		//生成しようとしている敵と同じ敵を探す
 		for (int j = 0; j < TekiCount; j++) {
 			if (StageTekiData[j].STekiKind == NextKind) {
-				if (StageTekiData[j].TekiStatus == EN_TEKI_STATUS.IDLE) {
+				if (StageTekiData[j].TekiStatus == EN_TEKI_STATUS.INIT) {
 					StageTekiSc[j].StartTeki(true, TekiCreatePos[_po_no].position);
 					return true;
 				}
