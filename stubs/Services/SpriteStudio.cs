@@ -26,7 +26,6 @@ public class Script_SpriteStudio_Root : MonoBehaviour
 		Host.Resetting += () => playing.Clear();
 	}
 
-	public bool IsPlaying { get { return playing.Contains(this); } }
 
 	void Start()
 	{

@@ -25,7 +25,6 @@ namespace UnityEngine.Advertisements
 
 		public static bool isInitialized { get; private set; }
 
-		public static bool isShowing { get { return showing; } }
 
 		public static void Initialize(string gameId, bool testMode)
 		{

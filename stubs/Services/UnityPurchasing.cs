@@ -61,7 +61,6 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; }
 		public bool availableToPurchase { get; set; } = true;
 		public string receipt { get; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 	}
 
 	public class ProductCollection

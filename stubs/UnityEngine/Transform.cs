@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public Transform parent { get => parentField; set => SetParent(value, true); }
 		public Transform root { get { Transform t = this; while (t.parentField != null) t = t.parentField; return t; } }
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public void SetParent(Transform p) => SetParent(p, true);
@@ -105,6 +103,5 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 	}
 }
