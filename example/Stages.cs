@@ -62,11 +62,11 @@ public static class Stages
 		// patterns: stage 0 has an empty kind 0 so its first two waves (markers, launches) spawn nothing
 		int[] types = tuto ? new[] { 0, 0 } : i == 1 ? new[] { 0, 3 } : new[] { 1 + (i * 2) % 11, 1 + (i * 2 + 1) % 11, 0 };
 		if (boss) types = new[] { types[0], types[1], types[2], 12 };
-		float lv = 1 + i * 0.1f;
+		float lv = 1 + i * 0.1f;	// tutorial enemies hit for 0 (HpChange lets stage 0 flash a change of 0): a lost tutorial could not be replayed
 		st.TekiPatarn = new StageTekiPatarn[types.Length];
 		for (int p = 0; p < types.Length; p++)
 			st.TekiPatarn[p] = new StageTekiPatarn {
-				Hp = 10 * lv, Atk = tuto ? 2 : 5 + i / 8, Score = 100 * lv, AtkKankaku = 4, PreTekiObj = enemies[types[p]],
+				Hp = 10 * lv, Atk = tuto ? 0 : 5 + i / 8, Score = 100 * lv, AtkKankaku = 4, PreTekiObj = enemies[types[p]],
 				NavSize = (EN_TEKI_NAVSIZE)(1 - p % 2), CreateCount = types[p] == 12 || (tuto && p == 0) ? 0 : Pool, PreDropTamaObj = drop };
 
 		int n = 4 + i / 10;
