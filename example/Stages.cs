@@ -137,7 +137,7 @@ public static class Stages
 		var (move, num, atk) = Types[t];
 		var go = Make.Prefab(t == 12 ? "Boss" : "Teki" + t, typeof(Animator), typeof(CapsuleCollider), typeof(NavMeshAgent), typeof(Rigidbody));
 		go.tag = "TekiTag";
-		go.GetComponent<Animator>().AddState("Attack", "animation", (int)EN_TEKI_ANIME.ATK, 0.1f);	// short: a hit before it ends leaves a still enemy in DAMAGE
+		go.GetComponent<Animator>().AddState("Attack", "animation", (int)EN_TEKI_ANIME.ATK, 1f);
 		go.GetComponent<CapsuleCollider>().radius = 0.5f;
 		go.GetComponent<NavMeshAgent>().speed = 2.5f;
 		go.GetComponent<Rigidbody>().drag = 3f;
@@ -156,8 +156,7 @@ public static class Stages
 		return go;
 	}
 
-	// attack data with the prefab its kind needs: none (in-range hit), dash hitbox, shot, ball marker or warned area;
-	// no MoveWaitTime, so the agent stays on and an enemy hit mid-attack recovers from DAMAGE
+	// attack data with the prefab its kind needs: none (in-range hit), dash hitbox, shot, ball marker or warned area
 	static ST_ATK_DATA Atk(K k)
 	{
 		string s = k.ToString();

@@ -1778,21 +1778,9 @@ public class TekiScript : MonoBehaviour
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(EN_SE_SYSTEM.SE_TAMA_TEKI_HIT);
         AnimationStart(EN_TEKI_ANIME.DAMAGE);
         TekiSt = EN_TEKI_STATUS.DAMAGE;
-        // When hit outside an attack, the enemy always pauses 0.5 s. During an attack it pauses
-        // only if the agent was moving; otherwise the attack timing continues.
-        if (TekiAnime != EN_TEKI_ANIME.ATK && !AtkNowFlg)
-        {
-            DamageFlg = true;
-            DamageWaitCt = 0.5f;//止まってる時間
-        }
-        else
-        {
-            if (nav.enabled)
-            {
-                DamageFlg = true;
-                DamageWaitCt = 0.5f;//止まってる時間
-            }
-        }
+        // Hit during an attack or not, the enemy pauses 0.5 s and then walks again.
+        DamageFlg = true;
+        DamageWaitCt = 0.5f;//止まってる時間
         NavMeshEnable(false);
 
         if(MoveKind == EN_TEKI_MOVE_KIND.TUIJYUU_DAMAGE_SPEEDUP){

@@ -160,6 +160,25 @@ public class BattleTests : Play
 		Until(() => Host.SceneObjects().Count(g => g.activeInHierarchy && g.GetComponent<TekiScript>() != null) > 2, 20);
 	}
 
+	// Job 16: a standing (STOP) enemy hit during its attack flinches 0.5 s, walks again and dies from later balls.
+	[Fact]
+	public void EnemyHitDuringItsAttackRecoversAndDies()
+	{
+		Battle(5);
+		var t = Host.SceneObjects().Select(g => g.GetComponent<TekiScript>()).First(x => x != null && x.MoveKind == EN_TEKI_MOVE_KIND.STOP && x.TekiSt != EN_TEKI_STATUS.INIT);
+		var anim = t.GetComponent<Animator>();
+		Until(() => anim.GetInteger("animation") == (int)EN_TEKI_ANIME.ATK, 20);
+		t.NowHp = 15;	// one ball leaves it alive
+		Shoot(t);
+		Assert.InRange(t.NowHp, 1, 14);
+		var ball = BM.NowStageSc.TamaList[0];
+		ball.GetComponent<Rigidbody>().velocity = Vector3.zero; ball.transform.position = Vector3.zero;
+		Do("wait 0.5");
+		Assert.Equal(EN_TEKI_STATUS.WALK, t.TekiSt);
+		for (int i = 0; i < 20 && t.NowHp > 0; i++) Shoot(t);
+		Assert.Equal(EN_TEKI_STATUS.DEAD, t.TekiSt);
+	}
+
 	// Job 17: the kill gauge, wave-clear banners, a ball every fifth kill, then the next stage.
 	[Fact]
 	public void WavesClearAndTheStageMovesOn()
