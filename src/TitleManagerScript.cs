@@ -93,14 +93,13 @@ public class TitleManagerScript : MonoBehaviour {	// Classの先頭はpublic
 	}
 
 	/// <summary>
-	/// If the interstitial cannot be shown, a banner is shown instead, but only when none is
-	/// already displayed.
+	/// If the interstitial cannot be shown, the banner is shown instead, when it has been created.
 	/// </summary>
 	private void ShowInterstitial() {
 		Debug.Log("全面広告表示");	
 		if (!AdManagerSc.ShowInterstitial()) {
 			Debug.Log("全面広告 失敗で、 showBanner");
-			if (!AdManagerSc.CheckBanner()) {
+			if (AdManagerSc.CheckBanner()) {
 				AdManagerSc.ShowBanner();
 			}
 		}

@@ -382,4 +382,18 @@ public class TitleTests : Play
 		Do("wait 2");
 		Assert.Equal(1, PrintedCount("[ad] interstitial shown"));
 	}
+
+	// Job 12: with no interstitial loaded (offline until results), the banner shows in its place at once.
+	[Fact]
+	public void BannerWhenNoInterstitialIsLoaded()
+	{
+		Start("--offline");
+		Do("wait 5");
+		PData.KonkaiStoryNo = -1;
+		Host.LoadScene("ResultScene");
+		Do("wait 1", "net on", "click ResultManager BackButtonOn", "wait 1");
+		Assert.Equal("TitleScene", Host.ActiveScene);
+		Assert.Equal(0, PrintedCount("[ad] interstitial shown"));
+		Assert.Contains("banner: ", Screen);
+	}
 }
