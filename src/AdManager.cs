@@ -97,8 +97,11 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 		// Converts pixels to density-independent units at 160 dpi per unit. Example: a
 		// 1080-pixel-wide screen at 480 dpi gives scale 3 and width 360, so height is 300. A width
 		// under 300 is raised to 300, which gives height 250. The top edge sits 55% of the way
-		// down the screen, measured in pixels.
-		scale = UnityEngine.Screen.dpi / 160f;
+		// down the screen, measured in pixels. An unknown dpi (0) keeps scale 1.
+		if (UnityEngine.Screen.dpi > 0f)
+		{
+			scale = UnityEngine.Screen.dpi / 160f;
+		}
 		float screenWidthDp = (float)UnityEngine.Screen.width / scale;
 		float screenHeightDp = (float)UnityEngine.Screen.height / scale;
 		float width = 320f;
@@ -148,7 +151,7 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 		GameObject resultManagerObj = UnityEngine.GameObject.Find("ResultManager");
 		
 
-		if (resultManagerObj != null && (resultManagerObj.GetComponent<ResultManagerScript>().KakinFlg || !this.CustomBannerFlg))
+		if ((resultManagerObj != null && resultManagerObj.GetComponent<ResultManagerScript>().KakinFlg) || !this.CustomBannerFlg)
 		{
 			this.CustomBannerFirstFlg = false;
 		}

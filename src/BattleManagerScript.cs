@@ -1041,7 +1041,7 @@ public class BattleManagerScript : MonoBehaviour {
 				// Capped so that kanjino, which has 11 entries (index 0 to 10), is still indexed
 				// in range by SetStageText.
 				if( ShuukaiNum > 10 ) {
-					ShuukaiNum = 9;	// 設計図の狂いに対応
+					ShuukaiNum = 10;	// 設計図の狂いに対応
 				}
 				StageNo = 2;		// ステージ番号 初期
 			}

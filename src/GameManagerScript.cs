@@ -161,7 +161,7 @@ public class GameManagerScript : SingletonMonoBehaviour <GameManagerScript>
 		if (success) {
 			GameCenterOn = true;
 			// A successful sign-in sends a score of 0 through the same create, update and rank
-			// steps as a normal send.
+			// steps as a normal send; the record still gets the saved best (MaxPoint).
 			SendRank (0);
 		} else {
 			GameCenterOn = false;
@@ -190,7 +190,7 @@ public class GameManagerScript : SingletonMonoBehaviour <GameManagerScript>
 
 			NCMBObject testObject = new NCMBObject("HighScore");
 			testObject["Name"] = PDataMSc.GameData.RankingName;
-			testObject["Score"] = score;
+			testObject["Score"] = (long)Math.Max( score, PDataMSc.GameData.MaxPoint );
 			// If the save fails, RankingID stays empty, so the next SendRank tries to create a
 			// fresh record again.
 			testObject.SaveAsync((NCMBException e) => {
@@ -209,7 +209,7 @@ public class GameManagerScript : SingletonMonoBehaviour <GameManagerScript>
 			// is given, so a failed update goes unnoticed here.
 			testObject.ObjectId = PDataMSc.GameData.RankingID;
 			testObject["Name"] = PDataMSc.GameData.RankingName;
-			testObject["Score"] = score;
+			testObject["Score"] = (long)Math.Max( score, PDataMSc.GameData.MaxPoint );
 			testObject.SaveAsync();
 			nflg = true;
 		}

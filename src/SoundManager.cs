@@ -257,8 +257,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 
 	public void StopBGM()
 	{
-		//停止中じゃなかったときに
-		if (BGMLoopsource.isPlaying)
+		//曲がセットされていたら（一時停止中も）
+		if (BGMLoopsource.clip != null)
 		{
 			BGMLoopsource.Stop();
 			// Clearing the clip lets PlayBGM replay the same track later and keeps UnPauseBGM from
@@ -266,7 +266,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 			BGMLoopsource.clip = null;
 		}
 
-		if (BGMIntrosource.isPlaying)
+		if (BGMIntrosource.clip != null)
 		{
 			BGMIntrosource.Stop();
 			BGMIntrosource.clip = null;

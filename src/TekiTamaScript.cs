@@ -80,8 +80,9 @@ public class TekiTamaScript : MonoBehaviour
 
     private void FixedUpdate()
     {
-        // Movement pauses while HeadWaitCo is aiming, so the shot does not drift before it turns.
-        if (HeadWaitFlg) { return; }
+        // Movement pauses while HeadWaitCo is aiming, so the shot does not drift before it turns,
+        // and stops for good once the shot has hit.
+        if (HeadWaitFlg || HitFlg) { return; }
         if (MoveFlg){
             this.transform.position += Speed_vec * Speed * Time.deltaTime;
         }

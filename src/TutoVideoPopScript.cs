@@ -20,7 +20,8 @@ public class TutoVideoPopScript : MonoBehaviour
     private bool ButtonOKFlg;
 
     // Use this for initialization
-    void Start ()
+    // Awake で初期化: 生成と同じフレームに呼ばれた ButtonOK を後から消さない
+    void Awake ()
     {
         ButtonTouchFlg = false;
         ButtonOKFlg = false;

@@ -179,6 +179,20 @@ public class BattleTests : Play
 		Assert.Equal(EN_TEKI_STATUS.DEAD, t.TekiSt);
 	}
 
+	// Job 16: an enemy shot that has hit stays where it hit until it is gone.
+	[Fact]
+	public void EnemyShotStopsWhereItHits()
+	{
+		Battle(7);
+		TekiTamaScript Hit() => Host.SceneObjects().Select(g => g.GetComponent<TekiTamaScript>())
+			.FirstOrDefault(s => s != null && s.gameObject.activeInHierarchy && !s.MyParticleObj.activeSelf);
+		Until(() => Hit() != null, 20);
+		var shot = Hit().transform;
+		var at = shot.position;
+		Do("wait 0.3");
+		Assert.Equal(at, shot.position);
+	}
+
 	// Job 17: the kill gauge, wave-clear banners, a ball every fifth kill, then the next stage.
 	[Fact]
 	public void WavesClearAndTheStageMovesOn()

@@ -123,6 +123,14 @@ public class DataTests : Play
 		Assert.Matches(@"^\d{16,19}$", d.RankingName);
 		Assert.Equal((1, 1, true), (d.Ranking, d.BestRankingNum, PData.RankUpFlg));
 		Assert.Equal(d.RankingID, Saved().RankingID);
+		// signing in again before a rank is counted keeps the best score on the record
+		PData.KonkaiPoint = d.MaxPoint = 700;
+		Send(700);
+		d.Ranking = 0;
+		PData.SaveData();
+		Start();
+		Do("wait 1");
+		Assert.Equal(700, (long)Record(d.RankingID)["Score"]);
 	}
 
 	[Fact]
@@ -223,6 +231,11 @@ public class DataTests : Play
 		Do("wait 1.1");
 		Assert.Contains("[ad] interstitial closed", Printed.ToString());
 		Assert.Contains("BGM BGM_OPENING", Screen);
+		Do("wait 1");
+		Assert.True(Find<AdManager>().ShowInterstitial());
+		SoundManager.Instance.StopBGM();	// stopped while paused: the close resumes nothing
+		Do("wait 1.1");
+		Assert.DoesNotContain("BGM ", Screen);
 	}
 
 	// job 32
@@ -231,6 +244,8 @@ public class DataTests : Play
 	{
 		var p = new BoxingPacker();
 		Assert.Equal(Convert.FromHexString("9401ffc3c0"), p.Pack(new object[] { 1, -1, true, null }));
+		Assert.Equal(Convert.FromHexString("92a3e9a2a801"), p.Pack(new object[] { "風", 1 }));
+		Assert.Throws<NotSupportedException>(() => p.Pack(new object[] { DateTime.MinValue }));
 		var map = new Dictionary<object, object> { [1] = new object[] { 300, -200, 2.5, 0.5f, long.MinValue, ulong.MaxValue }, [2] = new[] { KeyValuePair.Create(3, false) } };
 		var back = (Dictionary<object, object>)p.Unpack(p.Pack(map));
 		Assert.Equal(new object[] { 300u, -200, 2.5, 0.5f, long.MinValue, ulong.MaxValue }, (object[])back[1]);

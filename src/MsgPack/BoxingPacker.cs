@@ -1,7 +1,8 @@
 /*
  * Converts plain .NET values to and from MessagePack bytes using MsgPackWriter and MsgPackReader.
  * Packing walks the object recursively: null becomes nil, the listed primitive types are written
- * directly, IDictionary and KeyValuePair arrays become maps, and other arrays become arrays.
+ * directly, strings become UTF-8 raw bytes, IDictionary and KeyValuePair arrays become maps, and other
+ * arrays become arrays; any other type is a NotSupportedException.
  * Unpacking reads one value per call and rebuilds it as boxed numbers, booleans, byte arrays for
  * raw data, object arrays and Dictionary<object, object> maps. Nested values are read by recursion
  * in stream order.
@@ -123,6 +124,10 @@ namespace MsgPack
 						Pack( writer, i.Value );
 					}
 				}
+				else if ( oType.Equals( typeof ( string ) ) )
+				{
+					writer.Write( ( string )o );
+				}
 				else
 				{
 					if ( oType.IsArray )
@@ -152,6 +157,10 @@ namespace MsgPack
 								Pack( writer, a.GetValue( i ) );
 							}
 						}
+					}
+					else
+					{
+						throw new System.NotSupportedException();
 					}
 				}
 			}
