@@ -102,8 +102,8 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 		{
 			scale = UnityEngine.Screen.dpi / 160f;
 		}
-		float screenWidthDp = (float)UnityEngine.Screen.width / scale;
-		float screenHeightDp = (float)UnityEngine.Screen.height / scale;
+		float screenWidthDp = UnityEngine.Screen.width / scale;
+		float screenHeightDp = UnityEngine.Screen.height / scale;
 		float width = 320f;
 		float height = 568f;
 		float posX = 0f;
@@ -119,7 +119,7 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 			height = 250f;
 		}
 		posX = 0f;
-		posY = (float)UnityEngine.Screen.height * 0.55f;
+		posY = UnityEngine.Screen.height * 0.55f;
 		this.AdfurikunSc.addCustomSizeAd(adIconAppId, posX, posY, width, height, AdfurikunBannerAd.AndroidTransition.NONE, viewflg);
 	}
 
@@ -435,7 +435,7 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 		}
 		// PREPARED and STARTED leave the play pending. INIT, ERROR and CLOSE end it without a
 		// reward, and COMPLETE ends it with DougaOK set.
-		switch ((AdfurikunMovieRewardUtility.ADF_MovieStatus)status)
+		switch (movieStatus)
 		{
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.ADF_INIT:
 			UnityEngine.Debug.Log(string.Empty + adnetworkKey + ":準備が未完了");

@@ -626,7 +626,7 @@ public class BattleManagerScript : MonoBehaviour {
 
 	// ボスの残りHP表示
 	public void SetBossHpView( float tf, bool tb = false ) {
-		ScoreSlider.value = (float)tf;						// 表示
+		ScoreSlider.value = tf;						// 表示
 	}
 
 
@@ -943,7 +943,7 @@ public class BattleManagerScript : MonoBehaviour {
 	// ゲームオーバー
 	public void GameOver() {
 		// This relies on the enum order: every state from AREA_CLEAR onward ignores the game over.
-		if( (int)BattleSt >= (int)EN_BATTLE_ST.AREA_CLEAR ) {	// アレア突入が決まっている場合は素通り
+		if( BattleSt >= EN_BATTLE_ST.AREA_CLEAR ) {	// アレア突入が決まっている場合は素通り
 			return;
 		} else {										// ゲームオーバー
 			WaveClearSSRoot.gameObject.SetActive( false );

@@ -206,8 +206,8 @@ public class PlayerDataManagerScript : SingletonMonoBehaviour<PlayerDataManagerS
 			Debug.LogError( "ポイント設定するフラグが立ってるよ。絶対このまま出荷しないよ" );
 			// The check copy is written along with the point value, so the next AddPoint sees a
 			// matching pair.
-			GameData.Point = (decimal)GameManagerScript.Instance.Deb_Point;
-			GameData.ChPoint = (decimal)(GameManagerScript.Instance.Deb_Point+100);
+			GameData.Point = GameManagerScript.Instance.Deb_Point;
+			GameData.ChPoint = GameManagerScript.Instance.Deb_Point+100;
 		}
 
 		if( GameManagerScript.Instance.Deb_LvSetFlg ){

@@ -205,7 +205,7 @@ public class ResultManagerScript : MonoBehaviour {
             if ( PDataMSc.DougaOK ) {
                 Debug.Log("報酬あげるよ");
                 ulong movie_jyusyou = GetMovieKoukokuPoint();
-                if ( movie_jyusyou != (ulong)0 ) PDataMSc.AddPoint(movie_jyusyou);
+                if ( movie_jyusyou != 0 ) PDataMSc.AddPoint(movie_jyusyou);
                 // The review request is armed after the fifth watched video, unless the player has
                 // already declined for good.
                 if ( PDataMSc.GameData.MovieMitaCt == 5 && PDataMSc.GameData.ReviewCt != -1 ) {
@@ -589,7 +589,7 @@ public class ResultManagerScript : MonoBehaviour {
     ulong GetMovieKoukokuPoint () {
         ulong ans;
         // 2倍か4倍か
-        if ( ( PDataMSc.GameData.MovieMitaCt ) % 5 == 0 && PDataMSc.GameData.MovieMitaCt != (int)0 ) {
+        if ( ( PDataMSc.GameData.MovieMitaCt ) % 5 == 0 && PDataMSc.GameData.MovieMitaCt != 0 ) {
             ans = (ulong)( PDataMSc.GameData.MaxPoint * 4d );
         } else {
             ans = (ulong)( PDataMSc.GameData.MaxPoint * 2d );

@@ -15,7 +15,7 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 		{
 			if (SingletonMonoBehaviour<T>.instance == null)
 			{
-				SingletonMonoBehaviour<T>.instance = (T)((object)UnityEngine.Object.FindObjectOfType(typeof(T)));
+				SingletonMonoBehaviour<T>.instance = (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 				if (SingletonMonoBehaviour<T>.instance == null)
 				{
 					UnityEngine.Debug.LogError(typeof(T) + "is nothing");

@@ -158,7 +158,7 @@ public class StageScript : MonoBehaviour {
 					}
 
 					Vector3 p_pos = TamaInitPos[i].position;
-					GameObject ptama = Instantiate(BManagerSc.PreAddTamaObj, TamaInitPos[i].position, Quaternion.identity) as GameObject;
+					GameObject ptama = Instantiate(BManagerSc.PreAddTamaObj, TamaInitPos[i].position, Quaternion.identity);
 					TamaList.Add(ptama);
 				}
 

@@ -1040,7 +1040,7 @@ public class TekiScript : MonoBehaviour
         }else if(AtkData[atk_no].MoveWaitTime != 0)
         {
             NavMeshEnable(false);
-            MoveWaitTime =(float)AtkData[atk_no].MoveWaitTime;
+            MoveWaitTime =AtkData[atk_no].MoveWaitTime;
             MoveWaitCt = 0;
         }
 

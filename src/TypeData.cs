@@ -29,12 +29,12 @@ public static class TypeData
 
 	public static T KeyToType<T>(string targetKey)
 	{
-		return (T)((object)Enum.Parse(typeof(T), targetKey));
+		return (T)Enum.Parse(typeof(T), targetKey);
 	}
 
 	public static T NoToType<T>(int targetNo)
 	{
-		return (T)((object)Enum.ToObject(typeof(T), targetNo));
+		return (T)Enum.ToObject(typeof(T), targetNo);
 	}
 
 	public static int GetTypeNum<T>()

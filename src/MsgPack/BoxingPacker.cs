@@ -251,7 +251,7 @@ namespace MsgPack
 				case TypePrefixes.Raw32:
 				case TypePrefixes.FixRaw:
 					{
-						EnsureAvailable( strm, ( long )reader.Length );
+						EnsureAvailable( strm, reader.Length );
 						var ret = new byte[reader.Length];
 						reader.ReadValueRaw( ret, 0, ret.Length );
 						return ret;
