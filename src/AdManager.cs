@@ -65,7 +65,7 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 		// AdfurikunUtility must be a child of this object, and AdfurikunMovieRewardUtility must be
 		// a scene object with that exact name; otherwise these lookups throw.
 		AdfurikunSc = base.gameObject.transform.Find("AdfurikunUtility").gameObject.GetComponent<AdfurikunUtility>();
-		AdfuriMovieU = GameObject.Find("AdfurikunMovieRewardUtility").gameObject.GetComponent<AdfurikunMovieRewardUtility>();
+		AdfuriMovieU = GameObject.Find("AdfurikunMovieRewardUtility").GetComponent<AdfurikunMovieRewardUtility>();
 		RequestInterstitial();
 	}
 
@@ -197,7 +197,7 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 
 	public bool CheckBanner()
 	{
-		return !(this.bannerView == null);
+		return this.bannerView != null;
 	}
 
 	public void UnityAdsReInit()
@@ -438,28 +438,28 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
 		switch (movieStatus)
 		{
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.ADF_INIT:
-			UnityEngine.Debug.Log(string.Empty + adnetworkKey + ":準備が未完了");
+			UnityEngine.Debug.Log(adnetworkKey + ":準備が未完了");
 			this.PDataMSc.DougaClose = true;
 			this.DougaStartFlg = false;
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.ADF_PREPARED:
-			UnityEngine.Debug.Log(string.Empty + adnetworkKey + ":準備完了");
+			UnityEngine.Debug.Log(adnetworkKey + ":準備完了");
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.ADF_STARTED:
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.ADF_COMPLETE:
-			UnityEngine.Debug.Log(string.Empty + adnetworkKey + ":再生完了");
+			UnityEngine.Debug.Log(adnetworkKey + ":再生完了");
 			this.PDataMSc.DougaOK = true;
 			this.PDataMSc.DougaClose = true;
 			this.DougaStartFlg = false;
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.ADF_ERROR:
-			UnityEngine.Debug.Log(string.Empty + adnetworkKey + ":再生失敗");
+			UnityEngine.Debug.Log(adnetworkKey + ":再生失敗");
 			this.PDataMSc.DougaClose = true;
 			this.DougaStartFlg = false;
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.ADF_CLOSE:
-			UnityEngine.Debug.Log(string.Empty + adnetworkKey + ":動画を閉じた");
+			UnityEngine.Debug.Log(adnetworkKey + ":動画を閉じた");
 			this.PDataMSc.DougaClose = true;
 			this.DougaStartFlg = false;
 			break;

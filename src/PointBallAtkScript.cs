@@ -62,19 +62,19 @@ public class PointBallAtkScript : MonoBehaviour
             yield return null;
             yield return null;
             GameObject go = Instantiate(PreTamaObj);
-            go.transform.position = gameObject.transform.position; ;
+            go.transform.position = gameObject.transform.position;
             go.GetComponent<TekiTamaScript>().SetTama(Speed, this.transform.forward, Damage, BManagerSc.gameObject, EN_TEKI_BALL_KIND.NORMAL,0);
         }
         else if (BallKind == EN_TEKI_BALL_KIND.FIX) {
             GameObject go = Instantiate(PreTamaObj);
-            go.transform.position = gameObject.transform.position; ;
+            go.transform.position = gameObject.transform.position;
             // A fixed shot gets zero speed and is passed as NORMAL.
             go.GetComponent<TekiTamaScript>().SetTama(0, Vector3.zero, Damage, BManagerSc.gameObject, EN_TEKI_BALL_KIND.NORMAL, 0);
         }
         else
         {
             GameObject go = Instantiate(PreTamaObj);
-            go.transform.position = gameObject.transform.position; ;
+            go.transform.position = gameObject.transform.position;
             go.GetComponent<TekiTamaScript>().SetTama(Speed, this.transform.forward, Damage, BManagerSc.gameObject, BallKind, BallWait);
         }
         yield return null;

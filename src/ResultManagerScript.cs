@@ -212,7 +212,7 @@ public class ResultManagerScript : MonoBehaviour {
                     PDataMSc.GameData.ReviewCt = 0;
                 }
                 PDataMSc.GameData.MovieMitaCt += 1;
-                ShojiTamasiiNum.text = string.Empty + string.Format("{0:#,##0}", PDataMSc.GameData.Point);
+                ShojiTamasiiNum.text = string.Format("{0:#,##0}", PDataMSc.GameData.Point);
                 PDataMSc.SaveData();
                 Instantiate(PrePointUpParticle, DialogCanvasObj.transform);
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(EN_SE_SYSTEM.SE_COIN);

@@ -45,18 +45,18 @@ public class StageStartStoryScript : MonoBehaviour {
 		GTextDataSc = SingletonMonoBehaviour<GTextDataScript>.Instance;
 		BattleSceneFlg = false;
 		TouchKind = new[] {
-		(EN_RESULT_TUTORIAL_KIND.TAP_NEXT),
-		(EN_RESULT_TUTORIAL_KIND.TAP_KYOUKA),
-		(EN_RESULT_TUTORIAL_KIND.TAP_TAMASII),
-		(EN_RESULT_TUTORIAL_KIND.TAP_ATK_UP),
-		(EN_RESULT_TUTORIAL_KIND.TAP_NEXT),
-		(EN_RESULT_TUTORIAL_KIND.TAP_DEF_UP),
-		(EN_RESULT_TUTORIAL_KIND.TAP_NEXT),
-		(EN_RESULT_TUTORIAL_KIND.TAP_NEXT),
-		(EN_RESULT_TUTORIAL_KIND.TAP_KYOUKA_MODORU),
-		(EN_RESULT_TUTORIAL_KIND.TAP_NEXT),
-		(EN_RESULT_TUTORIAL_KIND.TAP_NEXT),
-		(EN_RESULT_TUTORIAL_KIND.TAP_NEXT)};
+		EN_RESULT_TUTORIAL_KIND.TAP_NEXT,
+		EN_RESULT_TUTORIAL_KIND.TAP_KYOUKA,
+		EN_RESULT_TUTORIAL_KIND.TAP_TAMASII,
+		EN_RESULT_TUTORIAL_KIND.TAP_ATK_UP,
+		EN_RESULT_TUTORIAL_KIND.TAP_NEXT,
+		EN_RESULT_TUTORIAL_KIND.TAP_DEF_UP,
+		EN_RESULT_TUTORIAL_KIND.TAP_NEXT,
+		EN_RESULT_TUTORIAL_KIND.TAP_NEXT,
+		EN_RESULT_TUTORIAL_KIND.TAP_KYOUKA_MODORU,
+		EN_RESULT_TUTORIAL_KIND.TAP_NEXT,
+		EN_RESULT_TUTORIAL_KIND.TAP_NEXT,
+		EN_RESULT_TUTORIAL_KIND.TAP_NEXT};
 	}
 
 	// Use this for initialization
@@ -148,7 +148,7 @@ public class StageStartStoryScript : MonoBehaviour {
 			//チュートリアルの時だけは
 			if (ViewClearNo == 2) {
 				TextMesh.gameObject.transform.localPosition = new Vector3(0, -245f, 0);
-				TouchLabelObj.gameObject.transform.localPosition = new Vector3(0, -530f, 0);
+				TouchLabelObj.transform.localPosition = new Vector3(0, -530f, 0);
 				SkipObj.SetActive(false);
 			} else {
 				SkipObj.SetActive(true);

@@ -10,6 +10,6 @@ public class destroyThisTimed : MonoBehaviour
 
 	private void Start()
 	{
-		UnityEngine.Object.Destroy(base.gameObject, this.destroyTime);
+		Destroy(gameObject, destroyTime);
 	}
 }
