@@ -367,8 +367,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	/// </summary>
 	public void PlaySE(EN_SE_SYSTEM se_kind, bool douji_non_flg = false)
 	{
-		int index = (int)se_kind;
-		AudioSEPlay(index, douji_non_flg);
+		AudioSEPlay((int)se_kind, douji_non_flg);
 
 	}
 

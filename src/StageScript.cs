@@ -157,7 +157,6 @@ public class StageScript : MonoBehaviour {
 						break;
 					}
 
-					Vector3 p_pos = TamaInitPos[i].position;
 					GameObject ptama = Instantiate(BManagerSc.PreAddTamaObj, TamaInitPos[i].position, Quaternion.identity);
 					TamaList.Add(ptama);
 				}

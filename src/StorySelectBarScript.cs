@@ -35,8 +35,7 @@ public class StorySelectBarScript : MonoBehaviour
 	{
 		StoryNo=sno;
 		ParentCallBack = callBack;
-		var lang_data = GTextDataScript.Instance;
-		StoryText.text = lang_data.StoryTitle[StoryNo];
+		StoryText.text = GTextDataScript.Instance.StoryTitle[StoryNo];
 	}
 
 	public void Button0()

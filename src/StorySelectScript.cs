@@ -50,8 +50,7 @@ public class StorySelectScript : MonoBehaviour {
 		for (int i = 0; i < storyNum; i++)
 		{
 			var item = Instantiate(PreStoryBar, SViewObj.transform);
-			StorySelectBarScript SSBSc;
-			SSBSc = item.GetComponent<StorySelectBarScript>();
+			StorySelectBarScript SSBSc = item.GetComponent<StorySelectBarScript>();
 			SSBSc.SetStoryBar(i, BarButtonOn);
 		}
 	}
@@ -61,8 +60,7 @@ public class StorySelectScript : MonoBehaviour {
 	{
 		SoundManager.Instance.PlaySE(EN_SE_SYSTEM.SE_PIKO_OK, false);
 		var item = Instantiate(PreStoryObj, DialogCanvasObj.transform);
-		YomikaesiStoryScript YMSc;
-		YMSc = item.GetComponent<YomikaesiStoryScript>();
+		YomikaesiStoryScript YMSc = item.GetComponent<YomikaesiStoryScript>();
 		YMSc.SetStoryData(sno,this.gameObject);
 
 

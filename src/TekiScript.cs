@@ -891,8 +891,7 @@ public class TekiScript : MonoBehaviour
         if (MoveSt == -1)
         {
             int area_no = GetPosArea(gameObject.transform.position);
-            Vector3 mpos = GetHaniRect(area_no, 3f, 5f);
-            MovePos = mpos;
+            MovePos = GetHaniRect(area_no, 3f, 5f);
 
             NavMeshEnable(true);
             WalkStart();
@@ -927,8 +926,7 @@ public class TekiScript : MonoBehaviour
             if (MoveFSt <= 0)
             {
                 int area_no = Random.Range(0, 4);
-                Vector3 mpos = GetHaniRect(area_no, 3f, 5f);
-                MovePos = mpos;
+                MovePos = GetHaniRect(area_no, 3f, 5f);
 
                 NavMeshEnable(true);
                 WalkStart();
@@ -944,8 +942,7 @@ public class TekiScript : MonoBehaviour
     int ReqAtkNo()
     {
         int atkno = -1;
-        bool okflg;
-        okflg = TekiAtkSc.playerInRange;
+        bool okflg = TekiAtkSc.playerInRange;
         int drange = AtkData.Length;
         
         // Bosses only draw from the first WaveNo+1 entries of AtkData, so wave 0 uses entry 0

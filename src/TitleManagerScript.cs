@@ -152,9 +152,9 @@ public class TitleManagerScript : MonoBehaviour {	// Classの先頭はpublic
 		ButtonLock = true;
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(EN_SE_SYSTEM.SE_PIKO_OK);
 		if (!SingletonMonoBehaviour<GameManagerScript>.Instance.RakutenErrFlg) {
-			GameObject dObj = Instantiate(PreSettingDialog, DialogCanvasObj.transform);
+			Instantiate(PreSettingDialog, DialogCanvasObj.transform);
 		} else {
-			GameObject dObj = Instantiate(PreSettingDialog2Obj, DialogCanvasObj.transform);
+			Instantiate(PreSettingDialog2Obj, DialogCanvasObj.transform);
 		}
 	}
 

@@ -184,15 +184,14 @@ public class YomikaesiStoryScript : MonoBehaviour {	// Classの先頭はpublic
 			TouchLabelObj.SetActive(true);
 		}
 		string nextStr;
-		string dStr = GTextDataSc.Story_Text[ViewClearNo, SetumeiNo];
-		string nextStr2 = dStr;
+		string lastStr = GTextDataSc.Story_Text[ViewClearNo, SetumeiNo];
 		// Finds the last non-empty line of the story to display as the final text.
 		for (int i = SetumeiNo; i < 100; i++) {
 			nextStr = GTextDataSc.Story_Text[ViewClearNo, i];
 			if (string.IsNullOrEmpty(nextStr)) break;
-			nextStr2 = nextStr;
+			lastStr = nextStr;
 		}
-		TextMesh.text = nextStr2;
+		TextMesh.text = lastStr;
 		SetumeiNo = 99;
 		TachFunc();
 		SkipObj.SetActive(false);
