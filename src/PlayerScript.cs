@@ -311,8 +311,8 @@ public class PlayerScript : MonoBehaviour
     /// <param name="ch_hp"></param>
     public void HpChange(double ch_hp, bool hit_on, Vector3 hit_obj_vec)
     {
-        // States numbered 5 and above ignore all HP changes.
-        if ((int)PlayerSt >= 5) return;
+        // CLEAR and the states after it ignore all HP changes.
+        if (PlayerSt >= EN_PLAYER_ST.CLEAR) return;
 
         //防御力による体力変化
         ch_hp = ch_hp / Def;

@@ -90,7 +90,7 @@ public class PlayerUpgradeScript : MonoBehaviour {
         long lvpoint = 0;
         int lvno = 0;
         if ( upkind == EN_UPGRADE_KIND.ATK ) {
-            lvno = PDataMSc.GameData.LvData[0];
+            lvno = PDataMSc.GameData.LvData[(int)EN_LV_KIND.ATK];
             lvpoint = PDataMSc.ExPlayerStatusData.param[lvno].AtkPoint;
             if ( PDataMSc.CheckOsusume(EN_UPGRADE_KIND.ATK) ) {
                 OsusumeObj.SetActive(true);
@@ -98,7 +98,7 @@ public class PlayerUpgradeScript : MonoBehaviour {
                 OsusumeObj.SetActive(false);
             }
         } else if ( upkind == EN_UPGRADE_KIND.DEF ) {
-            lvno = PDataMSc.GameData.LvData[1];
+            lvno = PDataMSc.GameData.LvData[(int)EN_LV_KIND.DEF];
             lvpoint = PDataMSc.ExPlayerStatusData.param[lvno].DefPoint;
             if ( PDataMSc.CheckOsusume(EN_UPGRADE_KIND.DEF) ) {
                 OsusumeObj.SetActive(true);
@@ -106,19 +106,19 @@ public class PlayerUpgradeScript : MonoBehaviour {
                 OsusumeObj.SetActive(false);
             }
         } else if ( upkind == EN_UPGRADE_KIND.TAMASII_UP ) {
-            lvno = PDataMSc.GameData.LvData[3];
+            lvno = PDataMSc.GameData.LvData[(int)EN_LV_KIND.POINT_UP];
             lvpoint = PDataMSc.ExPlayerStatusData.param[lvno].PointUpPoint;
         } else if ( upkind == EN_UPGRADE_KIND.HP ) {
-            lvno = PDataMSc.GameData.LvData[2];
+            lvno = PDataMSc.GameData.LvData[(int)EN_LV_KIND.HP];
             lvpoint = PDataMSc.ExPlayerStatusData.param[lvno].HpNumPoint;
         } else if ( upkind == EN_UPGRADE_KIND.RANGE ) {
-            lvno = PDataMSc.GameData.LvData[4];
+            lvno = PDataMSc.GameData.LvData[(int)EN_LV_KIND.TAMA_RANGE];
             lvpoint = PDataMSc.ExPlayerStatusData.param[lvno].TamaTimePoint;
         } else if ( upkind == EN_UPGRADE_KIND.FORCE ) {
-            lvno = PDataMSc.GameData.LvData[5];
+            lvno = PDataMSc.GameData.LvData[(int)EN_LV_KIND.TAMA_POWER];
             lvpoint = PDataMSc.ExPlayerStatusData.param[lvno].TamaPowerPoint;
         } else if ( upkind == EN_UPGRADE_KIND.TAMANUM ) {
-            lvno = PDataMSc.GameData.LvData[6];
+            lvno = PDataMSc.GameData.LvData[(int)EN_LV_KIND.TAMA_NUM];
             lvpoint = PDataMSc.ExPlayerStatusData.param[lvno].TamaNumPoint;
         }
         // A cost of -1 in the table marks the max level.

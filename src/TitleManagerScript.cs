@@ -48,11 +48,11 @@ public class TitleManagerScript : MonoBehaviour {	// Classの先頭はpublic
 			RankingObj.SetActive(false);
 		}
 		// The share-reward button appears only if the reward is not yet granted, the system
-		// language is Japanese, a network is reachable and LvData[6] is below 2.
+		// language is Japanese, a network is reachable and the TAMA_NUM level is below 2.
 		if (!SingletonMonoBehaviour<PlayerDataManagerScript>.Instance.GameData.TwitterPresentFlg 
 			&& Application.systemLanguage == SystemLanguage.Japanese
 			&& Application.internetReachability != NetworkReachability.NotReachable
-			&& SingletonMonoBehaviour<PlayerDataManagerScript>.Instance.GameData.LvData[6] < 2) {
+			&& SingletonMonoBehaviour<PlayerDataManagerScript>.Instance.GameData.LvData[(int)EN_LV_KIND.TAMA_NUM] < 2) {
 			TwitterPresentObj.SetActive(true);
 		} else {
 			TwitterPresentObj.SetActive(false);

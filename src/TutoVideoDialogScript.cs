@@ -158,9 +158,9 @@ public class TutoVideoDialogScript : MonoBehaviour
         else
         {
             SoundManager.Instance.PlaySE(EN_SE_SYSTEM.SE_PIKO_OK);
-            // Casts by offset, so the enum order must match: one defeat gives value 10, four give
-            // 13.
-            TutoKind = (EN_TUTORIAL_KIND)(9 + Wave3TaosuCt);
+            // Counts on from WAVE3_TAOSU1, so the enum order must match: one defeat gives value
+            // 10, four give 13.
+            TutoKind = EN_TUTORIAL_KIND.WAVE3_TAOSU1 + Wave3TaosuCt;
             TutoSetumeiText.text = "ヒエの珠を悪霊に\n当てて浄化しよう\n(" + Wave3TaosuCt + "/5)";
             TutoSetumeiText.gameObject.SetActive(true);
         }

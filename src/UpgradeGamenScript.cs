@@ -52,7 +52,7 @@ public class UpgradeGamenScript : MonoBehaviour
 
 		// Bar i is bound to upgrade kind i, so PlayerUpgradeSc needs at least 7 entries in enum
 		// order.
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < (int)EN_UPGRADE_KIND.MAX_COUNT; i++)
 		{
 			PlayerUpgradeSc[i].SetUpgradeObj((EN_UPGRADE_KIND)i, this.gameObject);
 		}
@@ -167,7 +167,7 @@ public class UpgradeGamenScript : MonoBehaviour
 	{
 		// The cost is read at the current level before it is raised; nothing here checks the point
 		// balance or a max level.
-		int upLv = PDataMSc.GameData.LvData[0];
+		int upLv = PDataMSc.GameData.LvData[(int)EN_LV_KIND.ATK];
 		decimal UpPoint = PDataMSc.ExPlayerStatusData.param[upLv].AtkPoint;
 		PDataMSc.AddPoint(-UpPoint);
 		PDataMSc.ChangeLvData(EN_LV_KIND.ATK, 1);
@@ -175,7 +175,7 @@ public class UpgradeGamenScript : MonoBehaviour
 
 	void DefPowerUp()
 	{
-		int upLv = PDataMSc.GameData.LvData[1];
+		int upLv = PDataMSc.GameData.LvData[(int)EN_LV_KIND.DEF];
 		decimal UpPoint = PDataMSc.ExPlayerStatusData.param[upLv].DefPoint;
 		PDataMSc.AddPoint(-UpPoint);
 		PDataMSc.ChangeLvData(EN_LV_KIND.DEF, 1);
@@ -185,7 +185,7 @@ public class UpgradeGamenScript : MonoBehaviour
 	{
 		// LvData index 3 is POINT_UP and index 2 is HP; the slot order differs from the button
 		// enum order.
-		int upLv = PDataMSc.GameData.LvData[3];
+		int upLv = PDataMSc.GameData.LvData[(int)EN_LV_KIND.POINT_UP];
 		decimal UpPoint = PDataMSc.ExPlayerStatusData.param[upLv].PointUpPoint;
 		PDataMSc.AddPoint(-UpPoint);
 		PDataMSc.ChangeLvData(EN_LV_KIND.POINT_UP, 1);
@@ -193,7 +193,7 @@ public class UpgradeGamenScript : MonoBehaviour
 
 	void HpPowerUp()
 	{
-		int upLv = PDataMSc.GameData.LvData[2];
+		int upLv = PDataMSc.GameData.LvData[(int)EN_LV_KIND.HP];
 		decimal UpPoint = PDataMSc.ExPlayerStatusData.param[upLv].HpNumPoint;
 		PDataMSc.AddPoint(-UpPoint);
 		PDataMSc.ChangeLvData(EN_LV_KIND.HP, 1);
@@ -201,7 +201,7 @@ public class UpgradeGamenScript : MonoBehaviour
 
 	void RangePowerUp()
 	{
-		int upLv = PDataMSc.GameData.LvData[4];
+		int upLv = PDataMSc.GameData.LvData[(int)EN_LV_KIND.TAMA_RANGE];
 		decimal UpPoint = PDataMSc.ExPlayerStatusData.param[upLv].TamaTimePoint;
 		PDataMSc.AddPoint(-UpPoint);
 		PDataMSc.ChangeLvData(EN_LV_KIND.TAMA_RANGE, 1);
@@ -209,7 +209,7 @@ public class UpgradeGamenScript : MonoBehaviour
 
 	void ForcePowerUp()
 	{
-		int upLv = PDataMSc.GameData.LvData[5];
+		int upLv = PDataMSc.GameData.LvData[(int)EN_LV_KIND.TAMA_POWER];
 		decimal UpPoint = PDataMSc.ExPlayerStatusData.param[upLv].TamaPowerPoint;
 		PDataMSc.AddPoint(-UpPoint);
 		PDataMSc.ChangeLvData(EN_LV_KIND.TAMA_POWER, 1);
@@ -217,7 +217,7 @@ public class UpgradeGamenScript : MonoBehaviour
 
 	void TamaNumPowerUp()
 	{
-		int upLv = PDataMSc.GameData.LvData[6];
+		int upLv = PDataMSc.GameData.LvData[(int)EN_LV_KIND.TAMA_NUM];
 		decimal UpPoint = PDataMSc.ExPlayerStatusData.param[upLv].TamaNumPoint;
 		PDataMSc.AddPoint(-UpPoint);
 		PDataMSc.ChangeLvData(EN_LV_KIND.TAMA_NUM, 1);
@@ -225,7 +225,7 @@ public class UpgradeGamenScript : MonoBehaviour
 
 	void RedrawPlayerUpgrade()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < (int)EN_UPGRADE_KIND.MAX_COUNT; i++)
 		{
 			PlayerUpgradeSc[i].RedrawPowerUp();
 		}
