@@ -271,10 +271,10 @@ public class PlayerDataManagerScript : SingletonMonoBehaviour<PlayerDataManagerS
 		var packer 	= new ObjectPacker();
 		// The whole GameData, check copies included, is packed, encrypted and written over the
 		// previous file.
-		var unpackedByteArray = packer.Pack(GameData );
+		var packedBytes = packer.Pack(GameData );
 
 		//暗号化
-		byte[] encryptedBytes = AesClass.Encrypt( unpackedByteArray );
+		byte[] encryptedBytes = AesClass.Encrypt( packedBytes );
 
 		//ファイル名取得
 		string szFile = getDataFileName();

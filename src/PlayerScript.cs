@@ -241,9 +241,9 @@ public class PlayerScript : MonoBehaviour
         float bairitsu = 0.3f;
         // The stick is snapped to its direction: components of 0.3 or more use the full
         // unit-circle value, 0.1 to 0.3 use half, and smaller ones stay raw.
-        float deg = Mathf.Atan2(analog_y, analog_x);
-        float cos = Mathf.Cos(deg);
-        float sin = Mathf.Sin(deg);
+        float rad = Mathf.Atan2(analog_y, analog_x);
+        float cos = Mathf.Cos(rad);
+        float sin = Mathf.Sin(rad);
         if (analog_x >= bairitsu || analog_x <= -bairitsu)
         {
             analog_x = cos;
@@ -291,8 +291,8 @@ public class PlayerScript : MonoBehaviour
     /// <param name="mydraw_flg">自分の表示を出すかどうか</param>
     void DrawHpBar(bool mydraw_flg = false, bool off_flg = false)
     {
-        float aVec = (float)(NowHp / MaxHp);
-        BManagerSc.DrawHpSlider(aVec);
+        float hpRate = (float)(NowHp / MaxHp);
+        BManagerSc.DrawHpSlider(hpRate);
         if (off_flg)
         {
             BManagerSc.DrawMyHpObj(false);

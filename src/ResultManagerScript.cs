@@ -139,7 +139,7 @@ public class ResultManagerScript : MonoBehaviour {
         PresentTouchObj.SetActive(false);
 
 
-        bool saveflg = false;
+        bool interstitialflg = false;
         bool storyflg = false;
         // This must run before the ad and review checks, because an active story defers both
         // dialogs until StoryEnd.
@@ -153,13 +153,13 @@ public class ResultManagerScript : MonoBehaviour {
                 PresentDialogFlg = true;
                 PDataMSc.GameData.MovieKoukokuCt = 3;
                 savedata_flg = true;
-                saveflg = true;
+                interstitialflg = true;
             } else {
                 PDataMSc.GameData.MovieKoukokuCt = 0;
                 savedata_flg = true;
             }
         }
-        if ( saveflg ) {
+        if ( interstitialflg ) {
             AdMSc.ShowInterstitial();
         }
 

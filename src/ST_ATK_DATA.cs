@@ -19,31 +19,27 @@ public struct ST_ATK_DATA
   public GameObject AtkObj;
 
 
-  /// <summary>
-  /// Parameters map in order: a, b, c to the three wait times, d to TamaSpeed, y to
-  /// YokokuKaraHatudouTime, e, f, g to AtkNum1 to AtkNum3.
-  /// </summary>
   public ST_ATK_DATA(EN_TEKI_ATK_KIND kind,
-                     float a,
-                     float b,
-                     float c,
+                     float animeWaitTime,
+                     float moveWaitTime,
+                     float atkHatudouTime,
                      bool flg,
-                     float d,
-                     float y,
-                     float e,
-                     float f,
-                     float g,
+                     float tamaSpeed,
+                     float yokokuKaraHatudouTime,
+                     float atkNum1,
+                     float atkNum2,
+                     float atkNum3,
                      GameObject go) {
     this.AtkKind = kind;
-    this.AnimeWaitTime = a;
-    this.MoveWaitTime = b;
-    this.AtkHatudouTime = c;
+    this.AnimeWaitTime = animeWaitTime;
+    this.MoveWaitTime = moveWaitTime;
+    this.AtkHatudouTime = atkHatudouTime;
     this.HaninaiFlg = flg;
-    this.TamaSpeed = d;
-    this.YokokuKaraHatudouTime = y;
-    this.AtkNum1 = e;
-    this.AtkNum2 = f;
-    this.AtkNum3 = g;
+    this.TamaSpeed = tamaSpeed;
+    this.YokokuKaraHatudouTime = yokokuKaraHatudouTime;
+    this.AtkNum1 = atkNum1;
+    this.AtkNum2 = atkNum2;
+    this.AtkNum3 = atkNum3;
     this.AtkObj = go;
   }
 

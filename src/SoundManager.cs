@@ -248,10 +248,10 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		BGMIntrosource.clip = BGM[introPart];
 		BGMLoopsource.clip  = BGM[loopPart];
 
-		double DSPSettimgTime = AudioSettings.dspTime;
-		BGMIntrosource.PlayScheduled(DSPSettimgTime);
+		double DSPSettingTime = AudioSettings.dspTime;
+		BGMIntrosource.PlayScheduled(DSPSettingTime);
 		// The loop is scheduled to begin 7 ms before the intro ends, so the seam has no gap.
-		BGMLoopsource.PlayScheduled(DSPSettimgTime + BGM[introPart].length - 0.007f);
+		BGMLoopsource.PlayScheduled(DSPSettingTime + BGM[introPart].length - 0.007f);
 	}
 
 

@@ -26,9 +26,9 @@ public class StageStartStoryScript : MonoBehaviour {
 	private int TypeMojiCt;
 	private float TypeMojiTimeCt;
 
-	private StringBuilder SB_b;
-	private StringBuilder SB_c;
-	private StringBuilder SB_d;
+	private StringBuilder SB_Shown;
+	private StringBuilder SB_Rest;
+	private StringBuilder SB_Hidden;
 
 	//スキップボタン
 	public GameObject SkipObj;
@@ -61,9 +61,9 @@ public class StageStartStoryScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		SB_b = new StringBuilder();
-		SB_c = new StringBuilder();
-		SB_d = new StringBuilder();
+		SB_Shown = new StringBuilder();
+		SB_Rest = new StringBuilder();
+		SB_Hidden = new StringBuilder();
 		SetumeiNo = 0;
 		EndFlg = false;
 		ImageFlg = false;
@@ -86,25 +86,25 @@ public class StageStartStoryScript : MonoBehaviour {
 					}
 				}
 				TypeMojiCt++;
-				SB_b.Length = 0;
-				SB_b.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(0, TypeMojiCt));
-				SB_c.Length = 0;
-				SB_c.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(TypeMojiCt));
-				if (SB_c.ToString() == string.Empty) {
-					TextMesh.text = "<alpha=#FF>" + SB_b;
+				SB_Shown.Length = 0;
+				SB_Shown.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(0, TypeMojiCt));
+				SB_Rest.Length = 0;
+				SB_Rest.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(TypeMojiCt));
+				if (SB_Rest.ToString() == string.Empty) {
+					TextMesh.text = "<alpha=#FF>" + SB_Shown;
 					TypeEffectEnd();
 				} else {
-					SB_d.Length = 0;
-					for (int i = 0; i < SB_c.Length; i++) {
-						SB_d.Append(SB_c[i]);
+					SB_Hidden.Length = 0;
+					for (int i = 0; i < SB_Rest.Length; i++) {
+						SB_Hidden.Append(SB_Rest[i]);
 						// After every tag in the hidden remainder the alpha is set back to zero,
 						// since a colour or alpha tag inside it would otherwise make later text
 						// visible.
-						if (SB_c[i] == '>') {
-							SB_d.Append("<alpha=#00>");
+						if (SB_Rest[i] == '>') {
+							SB_Hidden.Append("<alpha=#00>");
 						}
 					}
-					TextMesh.text = "<alpha=#FF>" + SB_b + "<alpha=#00>" + SB_d;
+					TextMesh.text = "<alpha=#FF>" + SB_Shown + "<alpha=#00>" + SB_Hidden;
 					// Adding to the counter rather than setting it keeps the 0.05 s per character
 					// pace even when a frame runs long.
 					TypeMojiTimeCt += 0.05f;

@@ -135,26 +135,25 @@ public class TamaScript : MonoBehaviour {
 
 	//移動範囲内に入っているかチェック。範囲外なら位置を直す
 	private void HaniCheck () {
-		// This local hides the field; it only flags whether the position was out of range.
-		bool AtkFlg = false;
+		bool HaniOutFlg = false;
 		Vector3 tmpPos = transform.position;
 		// Only one axis is corrected per frame; a ball out on two sides takes two frames to
 		// return.
 		if (tmpPos.z > HTop) {
 			tmpPos.z = HTop - 2;
-			AtkFlg = true;
+			HaniOutFlg = true;
 		} else if (transform.position.z < HBottom) {
 			tmpPos.z = HBottom + 2;
-			AtkFlg = true;
+			HaniOutFlg = true;
 		} else if (transform.position.x > HRight) {
 			tmpPos.x = HRight - 2f;
-			AtkFlg = true;
+			HaniOutFlg = true;
 		} else if (transform.position.x < HLeft) {
 			tmpPos.x = HLeft + 2f;
-			AtkFlg = true;
+			HaniOutFlg = true;
 		}
 
-		if (AtkFlg) {
+		if (HaniOutFlg) {
 			Debug.LogError("球が範囲外に落ちたよ");
 			transform.position = tmpPos;
 		}

@@ -568,7 +568,7 @@ public class TekiScript : MonoBehaviour
                 }
                 else
                 {
-                    GetOtehrArea(p_pos, my_pos);
+                    GetOtherArea(p_pos, my_pos);
                 }
                
 
@@ -625,7 +625,7 @@ public class TekiScript : MonoBehaviour
                     p_pos = GetPosArea(player.position);
                     my_pos = GetPosArea(gameObject.transform.position);
 
-                    GetOtehrArea(p_pos, my_pos);
+                    GetOtherArea(p_pos, my_pos);
 
 
                     NavMeshEnable(true);
@@ -662,7 +662,7 @@ public class TekiScript : MonoBehaviour
     /// The loop always ends because two valid quadrants remain. The return value is not used by
     /// callers.
     /// </summary>
-    int GetOtehrArea(int p_area, int my_area)
+    int GetOtherArea(int p_area, int my_area)
     {
         int random_area = 0;
 

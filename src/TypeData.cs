@@ -14,12 +14,12 @@ public static class TypeData
 		SPD
 	}
 
-	public static bool ContainsKey<T>(string tagetKey)
+	public static bool ContainsKey<T>(string targetKey)
 	{
 		Array values = Enum.GetValues(typeof(T));
 		foreach (T t in values)
 		{
-			if (t.ToString() == tagetKey)
+			if (t.ToString() == targetKey)
 			{
 				return true;
 			}

@@ -19,9 +19,9 @@ public class YomikaesiStoryScript : MonoBehaviour {	// Classの先頭はpublic
 	private float TypeMojiTimeCt;
 	GameObject OyaObj;
 
-	StringBuilder SB_b;
-	StringBuilder SB_c;
-	StringBuilder SB_d;
+	StringBuilder SB_Shown;
+	StringBuilder SB_Rest;
+	StringBuilder SB_Hidden;
 
 	void Awake()
 	{
@@ -29,9 +29,9 @@ public class YomikaesiStoryScript : MonoBehaviour {	// Classの先頭はpublic
 	}
 	// Use this for initialization
 	void Start () {
-		SB_b = new StringBuilder();
-		SB_c = new StringBuilder();
-		SB_d = new StringBuilder();
+		SB_Shown = new StringBuilder();
+		SB_Rest = new StringBuilder();
+		SB_Hidden = new StringBuilder();
 		SetumeiNo = 0;
 		EndFlg = false;
 		TouchOnFlg = false;
@@ -58,24 +58,24 @@ public class YomikaesiStoryScript : MonoBehaviour {	// Classの先頭はpublic
 					}
 				}
 				TypeMojiCt = TypeMojiCt + 1;
-				SB_b.Length = 0;
-				SB_b.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(0, TypeMojiCt));
-				SB_c.Length = 0;
-				SB_c.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(TypeMojiCt));
-				if (SB_c.ToString() == string.Empty) {
-					TextMesh.text = "<alpha=#FF>" + SB_b;
+				SB_Shown.Length = 0;
+				SB_Shown.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(0, TypeMojiCt));
+				SB_Rest.Length = 0;
+				SB_Rest.Append(GTextDataSc.Story_Text[ViewClearNo, SetumeiNo].Substring(TypeMojiCt));
+				if (SB_Rest.ToString() == string.Empty) {
+					TextMesh.text = "<alpha=#FF>" + SB_Shown;
 					TypeEffectEnd();
 				} else {
-					SB_d.Length = 0;
+					SB_Hidden.Length = 0;
 					// Transparency is re-applied after each tag in the hidden remainder, so tags
 					// there cannot make the rest visible.
-					for (int i = 0; i < SB_c.Length; i++) {
-						SB_d.Append(SB_c[i]);
-						if (SB_c[i] == '>') {
-							SB_d.Append("<alpha=#00>");
+					for (int i = 0; i < SB_Rest.Length; i++) {
+						SB_Hidden.Append(SB_Rest[i]);
+						if (SB_Rest[i] == '>') {
+							SB_Hidden.Append("<alpha=#00>");
 						}
 					}
-					TextMesh.text = "<alpha=#FF>" + SB_b + "<alpha=#00>" + SB_d;
+					TextMesh.text = "<alpha=#FF>" + SB_Shown + "<alpha=#00>" + SB_Hidden;
 					// Adding instead of assigning carries over leftover time, which keeps the pace
 					// steady across uneven frames.
 					TypeMojiTimeCt += 0.05f;

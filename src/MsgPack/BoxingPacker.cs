@@ -30,8 +30,8 @@ namespace MsgPack
 
 		public void Pack( Stream strm, object o )
 		{
-			var pk = new MsgPackWriter( strm );
-			Pack( pk, o );
+			var writer = new MsgPackWriter( strm );
+			Pack( writer, o );
 		}
 
 		/// <summary>
@@ -118,10 +118,10 @@ namespace MsgPack
 				if ( d != null )
 				{
 					writer.WriteMapHeader( d.Count );
-					foreach ( System.Collections.DictionaryEntry i in d )
+					foreach ( System.Collections.DictionaryEntry entry in d )
 					{
-						Pack( writer, i.Key );
-						Pack( writer, i.Value );
+						Pack( writer, entry.Key );
+						Pack( writer, entry.Value );
 					}
 				}
 				else if ( oType.Equals( typeof ( string ) ) )
@@ -168,10 +168,10 @@ namespace MsgPack
 
 		public object Unpack( Stream strm )
 		{
-			var pk = new MsgPackReader( strm );
+			var reader = new MsgPackReader( strm );
 			// Passes the stream along so EnsureAvailable can check declared lengths against the
 			// bytes left.
-			return Unpack( pk, strm );
+			return Unpack( reader, strm );
 		}
 
 		public object Unpack( byte[] buf, int offset, int size )
